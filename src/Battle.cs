@@ -262,7 +262,7 @@ class BattleEvent {
 
             if (SkillList.SkillNumberList[Battle.mMessageLog.mSkillIdx].All) {
                 for (int i = 0; i < KeyAction.DamageEnemyArrayNumber.Count; i++) {//ループの中にifがあるとややこしく感じるので、ここにtfを持ってくる
-                    if (TimerProgram.mEnemyFlashNumber < 2 || Battle.mEnemy[KeyAction.DamageEnemyArrayNumber[i]].mHP != 0) {//マジックナンバーはあまりなくしたくないけど、ここにないと、配列の添字が0から始まるから違和感がある
+                    if (TimerProgram.mEnemyFlashNumber < 2 || Battle.mEnemy[KeyAction.DamageEnemyArrayNumber[i]].mHP == 0) {//マジックナンバーはあまりなくしたくないけど、ここにないと、配列の添字が0から始まるから違和感がある
                         Battle.mEnemy[KeyAction.DamageEnemyArrayNumber[i]].Image_S = Flash;
                         if (TimerProgram.mEnemyFlashNumber == 2) {
                             // HP bar index is the enemy index + 1 because mHPBar[0] is the

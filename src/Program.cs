@@ -49,7 +49,7 @@ class MediaMP {
     }
 
     public void PauseMP() {
-
+        m.Pause();
     }
 
     public void StopMP() {
@@ -125,6 +125,7 @@ class Program : Form {
     public static int HEIGHT = 600;
     public static int Player_MHP = 100;//Player最大HP
     public static int Player_HP = 100;
+    public static Font mFont = new Font("MS Gothic", 16);//文字
     /// <summary>
     /// Everything is drawn at a fixed 900x600 and scaled to the window in OnPaint.
     /// </summary>
