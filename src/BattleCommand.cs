@@ -149,8 +149,9 @@ class MessageLog : IDraw {
             }
             g.DrawString(mMark_EnemyChoice, Program.mFont, Brushes.White, 370, 393 + KeyAction.EnemyArrayNumber * mRow);
         }
-        for (int i = Math.Max(0, mLog.Count - 3); i < mLog.Count; i++) {//最新の3行
-            g.DrawString(mLog[i], Program.mFont, Brushes.White, 560, 393 + (i - Math.Max(0, mLog.Count - 3)) * mRow);
+        int top = Math.Max(0, mLog.Count - 3);//最新の3行
+        for (int i = top; i < mLog.Count; i++) {
+            g.DrawString(mLog[i], Program.mFont, Brushes.White, 560, 393 + (i - top) * mRow);
         }
     }
 }
