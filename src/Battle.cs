@@ -307,8 +307,8 @@ class BattleEvent {
             TimerProgram.mPlayerFlashNumber++;
             if (TimerProgram.mPlayerFlashNumber == 2) {
                 Battle.PlayerTurn = true;
-                // Only enemy 0's explosion image is cleared when the player's turn returns.
-                Battle.mEnemy[0].mExplosionImage = false;
+                // The acting enemy's explosion image is cleared when the player's turn returns.
+                Battle.mEnemy[KeyAction.EnemyArrayNumber].mExplosionImage = false;
                 MarkAnime_Flashing = true;
             }
         }

@@ -33,16 +33,18 @@ class MediaMP {
     }
 
     /// <summary>
-    /// Each call adds another MediaEnded handler; repeated calls stack handlers that all rewind and
-    /// replay on the same end event.
+    /// Registers the rewind-and-replay MediaEnded handler once; a repeated call replaces it rather
+    /// than adding another.
     /// </summary>
     public void RoopPlayMP() {//ループ再生用
         Console.WriteLine("RoopPlayMP ST");
-        m.MediaEnded += (sender, ea) => {
+        j = (sender, ea) => {
             MediaPlayer p = (MediaPlayer) sender;
             p.Position = TimeSpan.Zero;
             p.Play();
         };
+        m.MediaEnded -= j;//二重登録しない
+        m.MediaEnded += j;
         m.Volume = _vol;
         m.Play();
         Console.WriteLine("RoopPlayしたよ！");
@@ -237,6 +239,7 @@ class Program : Form {
         // While HP is zero or below, nothing new is drawn, so the last frame stays on screen until
         // the title resets HP.
         if (Map.HP <= 0) {
+            g.Dispose();
             return;
         }
         else {
@@ -253,6 +256,7 @@ class Program : Form {
             // 1.5) = 1.5, a 1350x900 image centred with 225 px on each side.
             float rate = Math.Min((float)ClientSize.Width / WIDTH, (float)ClientSize.Height / HEIGHT);
             e.Graphics.DrawImage(mScreen, ClientSize.Width / 2 - WIDTH * rate / 2, ClientSize.Height / 2 - HEIGHT * rate / 2, WIDTH * rate, HEIGHT * rate);
+            g.Dispose();
         }
     }
 
