@@ -11,7 +11,7 @@ using System.Windows.Media;
 class MediaMP {
     public Uri _uri;
     private double _vol;
-    private static EventHandler j;
+    private static EventHandler _replay;
     MediaPlayer m = new MediaPlayer();
 
     public MediaMP(string uri, double vol) {
@@ -38,13 +38,13 @@ class MediaMP {
     /// </summary>
     public void RoopPlayMP() {//ループ再生用
         Console.WriteLine("RoopPlayMP ST");
-        j = (sender, ea) => {
+        _replay = (sender, ea) => {
             MediaPlayer p = (MediaPlayer) sender;
             p.Position = TimeSpan.Zero;
             p.Play();
         };
-        m.MediaEnded -= j;//二重登録しない
-        m.MediaEnded += j;
+        m.MediaEnded -= _replay;//二重登録しない
+        m.MediaEnded += _replay;
         m.Volume = _vol;
         m.Play();
         Console.WriteLine("RoopPlayしたよ！");
