@@ -146,15 +146,15 @@ class BattleEvent {
     public static int EnemyAttack_MoveCount = 0;
     public static string MarkAnime_Mark = "▶";
     public static void MarkFlash() {
-        // The mark toggles between "▶" and an empty string; MarkNunber tracks the same state as 0
+        // The mark toggles between "▶" and an empty string; MarkNumber tracks the same state as 0
         // and 1.
         if (MarkAnime_Mark == "▶") {
             MarkAnime_Mark = "";
-            TimerProgram.MarkNunber = 1;
+            TimerProgram.MarkNumber = 1;
         }
         else {
             MarkAnime_Mark = "▶";
-            TimerProgram.MarkNunber = 0;
+            TimerProgram.MarkNumber = 0;
         }
 
         // Only one menu cursor blinks at a time: enemy choice first, then skill choice, then the

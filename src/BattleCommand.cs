@@ -182,7 +182,7 @@ class TimerProgram {
     public static bool mAttackAnimeEnemy, mAttackAnime, mEnemyFlashAnime, mPlayerFlashAnime, death, mReturnTitle;
     public static int mEnemyFlashNumber = 3;//3で点滅なし
     public static int mPlayerFlashNumber = 2;//2で点滅なし
-    public static int MarkNunber = 0;
+    public static int MarkNumber = 0;
 
     public static void Clear() {//戦闘開始の状態へ
         tm_Check0 = tm_Check1 = tm_Check2 = tm_Check4 = tm_Check5 = tm_Check6 = 0;
