@@ -90,7 +90,7 @@ class KeyAction {
     void Hit(SkillList s) {
         Battle.mPlayer.mMP -= s.mMP;
         Battle.mHPBar[0].BarHPupdate(Battle.mPlayer.mHP, Battle.mPlayer.mMP);
-        (s.All ? Program.BattleMysteryVoiceMP : Program.BattleAttackVoiceMP[r.Next(3)]).PlayMP();
+        (s.All ? Program.BattleMysteryVoiceMP : Program.BattleAttackVoiceMP[r.Next(Program.BattleAttackVoiceMP.Length)]).PlayMP();
         MessageLog.mLog.Add(Battle.mPlayer.mName + "の" + s.mName + "！");
         Battle.PlayerAttack = true;
         foreach (int i in DamageEnemyArrayNumber) {
