@@ -11,7 +11,11 @@ using System.Windows.Media;
 class MediaMP {
     public Uri _uri;
     private double _vol;
-    private static EventHandler _replay;
+    private static EventHandler _replay = (sender, ea) => {//終わったら頭から再生
+        MediaPlayer p = (MediaPlayer) sender;
+        p.Position = TimeSpan.Zero;
+        p.Play();
+    };
     MediaPlayer m = new MediaPlayer();
 
     public MediaMP(string uri, double vol) {
@@ -33,16 +37,11 @@ class MediaMP {
     }
 
     /// <summary>
-    /// Registers the rewind-and-replay MediaEnded handler once; a repeated call replaces it rather
-    /// than adding another.
+    /// Registers the shared rewind-and-replay MediaEnded handler, removing it first, so repeated
+    /// calls leave one.
     /// </summary>
     public void RoopPlayMP() {//ループ再生用
         Console.WriteLine("RoopPlayMP ST");
-        _replay = (sender, ea) => {
-            MediaPlayer p = (MediaPlayer) sender;
-            p.Position = TimeSpan.Zero;
-            p.Play();
-        };
         m.MediaEnded -= _replay;//二重登録しない
         m.MediaEnded += _replay;
         m.Volume = _vol;
